@@ -22,6 +22,11 @@ public class PlayerInfoDisplay : NetworkBehaviour
     {
         NamePlateManager.nameplates.Add(this);
     }
+
+    void OnDestroy()
+    {
+        NamePlateManager.nameplates.Remove(this);
+    }
     
     public void SetSteamId(ulong steamId)
     {
