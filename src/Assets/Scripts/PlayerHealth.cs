@@ -31,7 +31,7 @@ public class PlayerHealth : NetworkBehaviour
 
     void LateUpdate()
     {
-        if(HP <= 0)
+        if(HP <= 0 && hasAuthority)
         {
             if(!PlayerDeath.dead)
                 PlayerDeath.inst.TriggerDeath();
