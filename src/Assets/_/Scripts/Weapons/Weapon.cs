@@ -29,6 +29,7 @@ public class Weapon : NetworkBehaviour
 		await Task.Delay(100);
 		if (!hasAuthority) {
 			// Destroy all weapons who do not belong to the local client
+			WeaponNotAuthorized();
 			Destroy(this);
 			return;
 		}
