@@ -102,17 +102,9 @@ public static class Example
         var movement = gamePlayer.AddComponent<PlayerMovement>();
         Set(movement, "cam", view.cam);
         Set(movement, "speed", 10f);
-        movement.accel = 1;
-        movement.decel = 10;
-        movement.fallRate = 30;
-        movement.maxFall = 50;
-        movement.jumpPower = 10;
+        (movement.accel, movement.decel, movement.fallRate, movement.maxFall, movement.jumpPower) = (1, 10, 30, 50, 10);
         movement.LoonTime = movement.JumpTime = 0.2f;
-        movement.radius = 0.5f;
-        movement.numPoints = 8;
-        movement.height = 1.8f;
-        movement.yHeightShift = 0.9f;
-        movement.numDivisions = 3;
+        (movement.radius, movement.numPoints, movement.height, movement.yHeightShift, movement.numDivisions) = (0.5f, 8, 1.8f, 0.9f, 3);
 
         gamePlayer.AddComponent<PlayerHealth>();
         var looky = gamePlayer.AddComponent<PlayerServerLooky>();

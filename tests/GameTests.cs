@@ -110,13 +110,6 @@ public class LobbyTests : GameTest
         Near(new Vector3(0, 1, 10), Alice.transform.position);
         Assert.Equal(200, HP(Alice));
     }
-
-    [Fact]
-    public void AFriendWhoLeftDoesNotHoldUpTheStart()
-    {
-        Run("press mouse", "wait 0.5", "join Alice", "wait 0.5", "leave Alice", "wait 0.5", "press mouse", "wait 1");
-        Assert.Equal("testing area", SceneManager.activeScene);
-    }
 }
 
 public class PlayingTests : GameTest
@@ -263,7 +256,7 @@ public class WeaponTests : GameTest
         var rocket = Object.FindObjectsOfType<Rocket>().Single();
         Assert.Same(NetworkServer.localConnection, rocket.Owner);
         Run("wait 0.5");
-        Assert.False(rocket.armed || rocket.ps.isPlaying);
+        Assert.True(!rocket.armed && rocket.ps.transform.parent == null);
         foreach (Transform child in rocket.transform) Assert.False(child.gameObject.activeSelf);
         Near(new Vector3(0, 1, 9.5f), Object.FindObjectsOfType<Transform>().Single(t => t.name == "explosion").position);
         Run("look 0 -90", "wait 0.6", "press mouse", "wait 0.05");

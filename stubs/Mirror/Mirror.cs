@@ -1,6 +1,5 @@
-// Stand-in for Mirror networking, run as a host: the server and the local client are this process, and no message
-// crosses a wire. A [Command], [ClientRpc] or [TargetRpc] call runs its body here, as it ends up doing for the host's
-// own client; SyncVar hooks are called by the sync tick. A friend's client is a connection that the example drives.
+// Stand-in for Mirror, run as a host: server and local client in this process, no message crosses a wire. A [Command]
+// or RPC runs its body here, as it ends up doing for the host's own client; the sync tick calls SyncVar hooks.
 using System;
 using System.Collections.Generic;
 using System.Linq;

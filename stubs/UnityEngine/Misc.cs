@@ -75,10 +75,10 @@ public class AudioSource : Component
     public void PlayOneShot(AudioClip clip) => Console.WriteLine(FormattableString.Invariant($"[audio] {clip.name} pitch {pitch:F2} volume {volume:F2}"));
 }
 
+// Particles are drawn, and nothing is drawn here.
 public class ParticleSystem : Component
 {
-    public bool isPlaying = true;
-    public void Stop() => isPlaying = false;
+    public void Stop() { }
 }
 
 public class TrailRenderer : Component
