@@ -14,10 +14,10 @@ using Object = UnityEngine.Object;
 
 public static class Example
 {
-    const string Usage = "usage: mouse X Y | press|hold|release mouse|Jump|One|Two|Three | move H V | look DX DY | wait S | state | join|ready|leave|rocket|invite NAME";
+    const string Usage = "usage: mouse X Y | press|hold|release mouse|Jump|One|Two|Three | move H V | look DX DY | wait S | state | testgun | join|ready|leave|rocket|invite NAME";
     static readonly Dictionary<string, NetworkConnectionToClient> friends = new();
     static GameObject lobbyPlayer;
-    public static GameObject gamePlayer;
+    static GameObject gamePlayer;
 
     public static void Main()
     {
@@ -42,7 +42,7 @@ public static class Example
         SceneManager.LoadScene("lobby");
     }
 
-    public static GameObject Make(string name, Transform parent = null, Vector3 localPosition = default)
+    static GameObject Make(string name, Transform parent = null, Vector3 localPosition = default)
     {
         var go = new GameObject(name);
         go.transform.parent = parent;
@@ -133,6 +133,7 @@ public static class Example
         launcher.rocketLauncherModelReference = Make("rocket launcher", firstPerson);
         foreach (var weapon in new Weapon[] { shotgun, chaingun, launcher })
             (weapon.trail, weapon.shootPosition) = (trail, muzzle);
+        foreach (Transform model in firstPerson) model.gameObject.SetActive(false); // shown when equipped
         var loadout = gamePlayer.AddComponent<Loadout>();
         loadout.loadout = new Weapon[] { shotgun, chaingun, launcher };
         loadout.psl = looky;
@@ -210,6 +211,11 @@ public static class Example
                 break;
             case ("wait", 2): for (float t = 0; t < Number(words[1]); t += Time.deltaTime) Engine.Frame(); break;
             case ("state", 1): State(); break;
+            case ("testgun", 1): // the next game's players hold a test gun in slot Three, in place of the rocket launcher
+                var gun = gamePlayer.AddComponent<Test_Gun>();
+                gun.modelPrefab = Make("test gun model", gamePlayer.transform.parent);
+                gamePlayer.GetComponent<Loadout>().loadout[2] = gun;
+                break;
             // A friend's client, played through the paths its messages take on the host.
             case ("join", 2):
                 SteamMatchmaking.Enter(SteamLobby.LobbyId, SteamFriends.Friend(words[1]));
@@ -257,6 +263,9 @@ public static class Example
         if (PlayerCamera.inst != null)
             Console.WriteLine($"local player: dead {PlayerDeath.dead}, slot {Weapon.equipped}, yaw {PlayerCamera.inst.transform.eulerAngles.y:F1}, "
                 + $"pitch {PlayerCamera.inst.cam.transform.localEulerAngles.x:F1}, velocity {PlayerMovement.inst?.velocity}");
+        if (Loadout.inst != null)
+            Console.WriteLine("weapons: " + string.Join(", ", Loadout.inst.loadout.Select(w => w.GetType().Name + " " + Shown((GameObject)w.GetType().GetFields()
+                .First(f => f.Name.EndsWith("ModelReference", StringComparison.OrdinalIgnoreCase)).GetValue(w)))));
         Console.WriteLine($"network: server {NetworkServer.active}, client {NetworkClient.active}, address {NetworkManagerDM.inst.networkAddress}");
         Console.WriteLine($"objects: damage numbers {Object.FindObjectsOfType<DamageNumber>().Length}, rockets {Object.FindObjectsOfType<Rocket>().Length}, "
             + $"trails {Object.FindObjectsOfType<TrailRenderer>().Length}, explosions {Object.FindObjectsOfType<Transform>().Count(t => t.name == "explosion")}");

@@ -207,7 +207,9 @@ public class WeaponTests : GameTest
     public void SwitchingWaitsOutTheCooldownAndOthersSeeTheHeldWeapon()
     {
         var shotgun = Host.GetComponent<Shotgun>();
-        Assert.True(Weapon.equipped == 0 && shotgun.shotgunModelReference.activeSelf);
+        Run("state");
+        Assert.Contains("slot 0, ", output.ToString());
+        Assert.Contains("weapons: Shotgun shown, Chaingun hidden, RocketLauncher hidden", output.ToString());
         Run("look 180 0", "press mouse", "press Two", "wait 0.3");
         Assert.Equal(0, Weapon.equipped);
         Run("wait 0.6");
@@ -290,9 +292,7 @@ public class TestGunTests : GameTest
     [Fact]
     public void ATestGunInTheLoadoutShowsItsModelWhenEquippedAndSaysBamOnceASecond()
     {
-        var prefab = Example.gamePlayer.AddComponent<Test_Gun>();
-        prefab.modelPrefab = Example.Make("test gun model", Example.gamePlayer.transform.parent);
-        Example.gamePlayer.GetComponent<Loadout>().loadout[2] = prefab;
+        Run("testgun");
         StartGame();
 
         var gun = Host.GetComponent<Test_Gun>();
