@@ -126,6 +126,8 @@ public class PlayingTests : GameTest
         Near(new Vector3(Position.x, 1, 0), Position);
         Run("move 0 0", "wait 1");
         Assert.True(PlayerMovement.inst.velocity.magnitude < 0.1f);
+        // With no gizmo drawing, only the last frame's collision rays are kept.
+        Assert.Equal(PlayerMovement.inst.numPoints * PlayerMovement.inst.numDivisions, ((System.Collections.Generic.List<Ray>)Example.Get(PlayerMovement.inst, "funnyGizmos")).Count);
 
         Run("look 180 0", "move 0 1", "wait 1.5");
         Assert.Equal(4.5f, Position.x, 2);

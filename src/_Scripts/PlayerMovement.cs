@@ -82,6 +82,7 @@ public class PlayerMovement : NetworkBehaviour
     }
     private void HandleCollisions()
     {
+        funnyGizmos.Clear();
         float deg = (360f / numPoints); //Each Ray is shifted by som many degrees
 
         float h = yHeightShift; //Starting Height - dependant on # of divisions
