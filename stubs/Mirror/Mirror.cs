@@ -73,11 +73,12 @@ public static class NetworkServer
                     if (f.IsDefined(typeof(SyncVarAttribute))) yield return (b, f);
     }
 
-    public static void Spawn(GameObject obj)
+    public static void Spawn(GameObject obj, NetworkConnection ownerConnection = null)
     {
         var identity = obj.GetComponent<NetworkIdentity>();
         if (spawned.Contains(identity)) return;
         spawned.Add(identity);
+        identity.owner ??= ownerConnection;
         identity.NetworkBehaviours = obj.components.OfType<NetworkBehaviour>().ToArray();
         foreach (var (b, f) in SyncVars(identity)) seen[(b, f)] = f.GetValue(b);
         foreach (var b in identity.NetworkBehaviours) b.OnStartClient();

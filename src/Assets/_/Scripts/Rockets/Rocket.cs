@@ -84,7 +84,7 @@ public class Rocket : NetworkBehaviour
 
         if (distToPlayer < explosionRange)
         {
-            if (localPlayer != Owner.identity.gameObject) {
+            if (!hasAuthority) {
 
                 if (distToPlayer < directRange)
                 {

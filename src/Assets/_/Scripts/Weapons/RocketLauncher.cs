@@ -39,6 +39,6 @@ public class RocketLauncher : Weapon
         GameObject go = Instantiate(rocketPrefab, playerPos, orien);
         go.GetComponent<Rocket>().Owner = conn;
 
-        NetworkServer.Spawn(go);
+        NetworkServer.Spawn(go, conn);
     }
 }
