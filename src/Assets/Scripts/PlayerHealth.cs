@@ -7,7 +7,7 @@ public class PlayerHealth : NetworkBehaviour
     public int Player_HP
     { 
         get{return HP;}
-        set{SET(value);}
+        set{HP = value; SET(value);}
     }
 
     [Command(requiresAuthority = false)] public void SET(int newHP)
