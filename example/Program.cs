@@ -220,7 +220,8 @@ public static class Example
             case ("join", 2):
                 SteamMatchmaking.Enter(SteamLobby.LobbyId, SteamFriends.Friend(words[1]));
                 NetworkServer.connections.Add(friends[words[1]] = new NetworkConnectionToClient());
-                NetworkManagerDM.inst.OnServerAddPlayer(friends[words[1]]);
+                NetworkManagerDM.inst.OnServerConnect(friends[words[1]]);
+                if (NetworkServer.connections.Contains(friends[words[1]])) NetworkManagerDM.inst.OnServerAddPlayer(friends[words[1]]);
                 break;
             case ("ready", 2):
                 var display = Player(words[1]).GetComponent<PlayerInfoDisplay>();

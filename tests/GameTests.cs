@@ -88,6 +88,11 @@ public class LobbyTests : GameTest
     [Fact]
     public void AClientThatConnectsWhileAGameIsInProgressIsDisconnected()
     {
+        StartGame();
+        Run("join Bob", "wait 0.5");
+        Assert.Equal(2, NetworkServer.connections.Count);
+
+        Example.Start();
         GameState.gameInProgress = true;
         Run("press mouse", "wait 1");
         Assert.Null(NetworkClient.localPlayer);

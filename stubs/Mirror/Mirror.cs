@@ -141,7 +141,8 @@ public class NetworkManager : MonoBehaviour
         NetworkServer.active = NetworkClient.active = true;
         NetworkServer.SpawnScene();
         NetworkServer.connections.Add(NetworkServer.localConnection = new NetworkConnectionToClient());
-        OnClientConnect(NetworkServer.localConnection);
+        OnServerConnect(NetworkServer.localConnection);
+        if (NetworkServer.connections.Contains(NetworkServer.localConnection)) OnClientConnect(NetworkServer.localConnection);
     }
 
     // With no server in this process, the client's connection toward networkAddress goes no further.
@@ -157,6 +158,9 @@ public class NetworkManager : MonoBehaviour
     }
 
     public virtual void OnServerAddPlayer(NetworkConnection conn) => NetworkServer.AddPlayerForConnection(conn, Instantiate(playerPrefab, null));
+
+    // A client's connection reached the server, which may drop it here.
+    public virtual void OnServerConnect(NetworkConnection conn) { }
 
     public virtual void OnServerDisconnect(NetworkConnection conn)
     {

@@ -33,13 +33,13 @@ public class NetworkManagerDM : NetworkManager
         players.Remove(conn);
     }
 
-    public override void OnClientConnect(NetworkConnection conn)
+    public override void OnServerConnect(NetworkConnection conn)
     {
         if(GameState.gameInProgress)
         {
             conn.Disconnect();
             return;
         }
-        base.OnClientConnect(conn);
+        base.OnServerConnect(conn);
     }
 }
