@@ -17,7 +17,7 @@ public class PlayerSoundManager : NetworkBehaviour
 
     private async void Awake()
     {
-        await Task.Delay(dmgDeepMax);
+        await Task.Delay(100);
         if (!hasAuthority) Destroy(this);
         else inst = this; 
     }
